@@ -96,7 +96,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 				preferences = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(
 					@"Software\CalvaVan Soft\AlphaBetter\Color Expansion");
 			}
-			depth = (int)preferences.GetValue("Minimal Depth", DefaultDepth);
+			depth = (int)preferences.GetValue("Minimal depth", DefaultDepth);
 			generator = new ColorBoard(new Size((int)preferences.GetValue("Position width", DefaultWidth),
 												(int)preferences.GetValue("Position height", DefaultHeight)),
 												(int)preferences.GetValue("Number of colors", DefaultColors),
@@ -547,7 +547,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 						(mirrorBoard ? cboard.Size.Height-1-j : j)*pos.Height+pos.Top, 
 						pos.Width, pos.Height);
 					// Only cells inside the region being repainted are filled.
-					if(clip.IntersectsWith(g.VisibleClipBounds))
+					if(clip.IntersectsWith(g.ClipBounds))
 						g.FillRectangle(colorBrush, clip);
 				}
 		}
