@@ -19,7 +19,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 		{
 			InitializeComponent();
 			labelProduct.Text = Application.ProductName;
-			labelVersion.Text = "Version " + Application.ProductVersion;
+			labelVersion.Text = "Version " + typeof(AboutBox).Assembly.GetName().Version;
 			labelCopyright.Text = ((AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(
 				typeof(AboutBox).Assembly, typeof(AssemblyCopyrightAttribute))).Copyright;
 		}

@@ -104,7 +104,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 		private void Palette_Closing (object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			e.Cancel = true;
-			mainForm.ShowHidePalette ();
+			// The palette is disposed after its Closing event has run, not inside it.
+			mainForm.BeginInvoke (new MethodInvoker (mainForm.ShowHidePalette));
 		}
 	}
 }
