@@ -22,21 +22,6 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 
 		#region Helpers
 
-		/// <summary>
-		/// Starts the program with the given stored preferences and no others
-		/// </summary>
-		private static MainForm Start(params object[] preferences)
-		{
-			Registry.CurrentUser.DeleteSubKeyTree(PreferencesKey, false);
-			RegistryKey key = Registry.CurrentUser.CreateSubKey(PreferencesKey);
-			for(int i = 0; i < preferences.Length; i += 2)
-				key.SetValue((string)preferences[i], preferences[i + 1]);
-			key.Close();
-			MainForm form = new MainForm();
-			form.Show();
-			return form;
-		}
-
 		private static void WaitFor(Func<bool> condition)
 		{
 			DateTime end = DateTime.Now.AddSeconds(20);
@@ -118,16 +103,35 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 		}
 
 		/// <summary>
-		/// Runs a test on a thread of its own, as MainForm names the thread it starts on
+		/// Starts the program with the given stored preferences (null keeps those stored) on a
+		/// thread of its own, as MainForm names the thread it starts on, runs the test on it and
+		/// closes the program
 		/// </summary>
-		private static void Run(ThreadStart test)
+		private static void Run(Action<MainForm> test, params object[] preferences)
 		{
 			Exception failure = null;
 			Thread thread = new Thread(delegate()
 			{
 				try
 				{
-					test();
+					if(preferences != null)
+					{
+						Registry.CurrentUser.DeleteSubKeyTree(PreferencesKey, false);
+						RegistryKey key = Registry.CurrentUser.CreateSubKey(PreferencesKey);
+						for(int i = 0; i < preferences.Length; i += 2)
+							key.SetValue((string)preferences[i], preferences[i + 1]);
+						key.Close();
+					}
+					MainForm form = new MainForm();
+					form.Show();
+					try
+					{
+						test(form);
+					}
+					finally
+					{
+						form.Close();
+					}
 				}
 				catch(Exception exc)
 				{
@@ -146,241 +150,166 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 		[Fact]
 		public void StartShowsARandomBoardWithTheHumanAgainstTheComputer()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
-				{
-					ColorBoard board = WaitForUser(form);
-					Assert.Equal(new Size(15, 15), board.Size);
-					Assert.Equal(6, board.Colors);
-					Assert.Equal("Human", form.game.FirstPlayer.ToString());
-					Assert.Equal(7, ((Minimax)form.game.SecondPlayer).Depth);
-					Control box = Find(form, "pictureBoxBoard");
-					Bitmap shot = new Bitmap(box.Width, box.Height);
-					box.DrawToBitmap(shot, new Rectangle(0, 0, box.Width, box.Height));
-					// The top row is painted too.
-					for(int x = 0; x < 15; x++)
-						Assert.Equal(form.colors[board.GetBoardAt(x, 0)].ToArgb(), shot.GetPixel(box.Width * (2 * x + 1) / 30, box.Height / 30).ToArgb());
-				}
-				finally
-				{
-					form.Close();
-				}
+				ColorBoard board = WaitForUser(form);
+				Assert.Equal(new Size(15, 15), board.Size);
+				Assert.Equal(6, board.Colors);
+				Assert.Equal("Human", form.game.FirstPlayer.ToString());
+				Assert.Equal(7, ((Minimax)form.game.SecondPlayer).Depth);
+				Control box = Find(form, "pictureBoxBoard");
+				Bitmap shot = new Bitmap(box.Width, box.Height);
+				box.DrawToBitmap(shot, new Rectangle(0, 0, box.Width, box.Height));
+				// The top row is painted too.
+				for(int x = 0; x < 15; x++)
+					Assert.Equal(form.colors[board.GetBoardAt(x, 0)].ToArgb(), shot.GetPixel(box.Width * (2 * x + 1) / 30, box.Height / 30).ToArgb());
 			});
 		}
 
 		[Fact]
 		public void AClickPlaysTheCellsColourAndTheComputerAnswersInItsTime()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
-				{
-					ColorBoard board = WaitForUser(form);
-					int x = 0, y = 0;
-					while(Array.IndexOf(board.Moves(), board.GetBoardAt(x, y)) < 0)
-						if(++x == board.Size.Width) { x = 0; y++; }
-					ClickCell(form, x, y);
-					ColorBoard next = WaitForUser(form);
-					Assert.Equal(board.GetBoardAt(x, y), next.GetColor(1));
-					Assert.NotEqual(board.GetColor(2), next.GetColor(2));
-					StatusBar status = (StatusBar)Find(form, "statusBarMain");
-					Assert.StartsWith("Move made in ", status.Panels[0].Text);
-					Assert.Equal("Score: " + next.GetCellCount(1) + "/" + next.GetCellCount(2), status.Panels[1].Text);
-				}
-				finally
-				{
-					form.Close();
-				}
+				ColorBoard board = WaitForUser(form);
+				int x = 0, y = 0;
+				while(Array.IndexOf(board.Moves(), board.GetBoardAt(x, y)) < 0)
+					if(++x == board.Size.Width) { x = 0; y++; }
+				ClickCell(form, x, y);
+				ColorBoard next = WaitForUser(form);
+				Assert.Equal(board.GetBoardAt(x, y), next.GetColor(1));
+				Assert.NotEqual(board.GetColor(2), next.GetColor(2));
+				StatusBar status = (StatusBar)Find(form, "statusBarMain");
+				Assert.StartsWith("Move made in ", status.Panels[0].Text);
+				Assert.Equal("Score: " + next.GetCellCount(1) + "/" + next.GetCellCount(2), status.Panels[1].Text);
 			});
 		}
 
 		[Fact]
 		public void ADecidedGameIsFollowedByANewOneWithTheSamePlayers()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start("Position width", 2, "Position height", 2, "Number of colors", 3, "Continious play", true);
-				try
+				Game first = form.game;
+				while(form.game == first)
 				{
-					Game first = form.game;
-					while(form.game == first)
-					{
-						ColorBoard board = WaitForUser(form);
-						if(form.game == first)
-							form.MakeMove(board.Moves()[0]);
-					}
-					Assert.Same(first.FirstPlayer, form.game.FirstPlayer);
-					Assert.Same(first.SecondPlayer, form.game.SecondPlayer);
-					WaitForUser(form);
+					ColorBoard board = WaitForUser(form);
+					if(form.game == first)
+						form.MakeMove(board.Moves()[0]);
 				}
-				finally
-				{
-					form.Close();
-				}
-			});
+				Assert.Same(first.FirstPlayer, form.game.FirstPlayer);
+				Assert.Same(first.SecondPlayer, form.game.SecondPlayer);
+				WaitForUser(form);
+			}, "Position width", 2, "Position height", 2, "Number of colors", 3, "Continious play", true);
 		}
 
 		[Fact]
 		public void NewGameKeepsThePlayers()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
-				{
-					WaitForUser(form);
-					Game old = form.game;
-					form.Menu.MenuItems[0].MenuItems[0].PerformClick();
-					Assert.NotSame(old, form.game);
-					Assert.Same(old.SecondPlayer, form.game.SecondPlayer);
-					WaitForUser(form);
-				}
-				finally
-				{
-					form.Close();
-				}
+				WaitForUser(form);
+				Game old = form.game;
+				form.Menu.MenuItems[0].MenuItems[0].PerformClick();
+				Assert.NotSame(old, form.game);
+				Assert.Same(old.SecondPlayer, form.game.SecondPlayer);
+				WaitForUser(form);
 			});
 		}
 
 		[Fact]
 		public void OptionsStartANewGameWithThemAndCancelChangesNothing()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
+				WaitForUser(form);
+				Game old = form.game;
+				RunDialog(form.Menu.MenuItems[0].MenuItems[1], delegate(Form settings)
 				{
-					WaitForUser(form);
-					Game old = form.game;
-					RunDialog(form.Menu.MenuItems[0].MenuItems[1], delegate(Form settings)
-					{
-						((RadioButton)Find(settings, "radioButtonComputer1")).Checked = true;
-						((Button)Find(settings, "buttonCancel")).PerformClick();
-					});
-					Assert.Same(old, form.game);
-					SetOptions(form);
-					Assert.Equal(3, ((Minimax)form.game.SecondPlayer).Depth);
-					Assert.Equal(5, ((ColorBoard)WaitForUser(form)).Size.Width);
-				}
-				finally
-				{
-					form.Close();
-				}
+					((RadioButton)Find(settings, "radioButtonComputer1")).Checked = true;
+					((Button)Find(settings, "buttonCancel")).PerformClick();
+				});
+				Assert.Same(old, form.game);
+				SetOptions(form);
+				Assert.Equal(3, ((Minimax)form.game.SecondPlayer).Depth);
+				Assert.Equal(5, WaitForUser(form).Size.Width);
 			});
 		}
 
 		[Fact]
 		public void APaletteClickPlaysItsColourAndClosingHidesIt()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
-				{
-					ColorBoard board = WaitForUser(form);
-					MenuItem item = form.Menu.MenuItems[1].MenuItems[1];
-					item.PerformClick();
-					Palette palette = null;
-					foreach(Form open in Application.OpenForms)
-						if(open is Palette) palette = (Palette)open;
-					int color = board.Moves()[0];
-					MouseUp(palette, 10, palette.ClientSize.Height * (2 * color + 1) / (2 * board.Colors));
-					Assert.Equal(color, WaitForUser(form).GetColor(1));
-					// A click on the close button of the palette's title bar
-					MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
-					IntPtr where = (IntPtr)(((palette.Top + 8) << 16) | (palette.Right - 10));
-					foreach(int message in new int[] { 0xA1, 0xA2 })
-						wndProc.Invoke(palette, new object[] { Message.Create(palette.Handle, message, (IntPtr)20, where) });
-					WaitFor(() => palette.IsDisposed);
-					Assert.False(item.Checked);
-				}
-				finally
-				{
-					form.Close();
-				}
+				ColorBoard board = WaitForUser(form);
+				MenuItem item = form.Menu.MenuItems[1].MenuItems[1];
+				item.PerformClick();
+				Palette palette = null;
+				foreach(Form open in Application.OpenForms)
+					if(open is Palette) palette = (Palette)open;
+				int color = board.Moves()[0];
+				MouseUp(palette, 10, palette.ClientSize.Height * (2 * color + 1) / (2 * board.Colors));
+				Assert.Equal(color, WaitForUser(form).GetColor(1));
+				// A click on the close button of the palette's title bar
+				MethodInfo wndProc = typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+				IntPtr where = (IntPtr)(((palette.Top + 8) << 16) | (palette.Right - 10));
+				foreach(int message in new int[] { 0xA1, 0xA2 })
+					wndProc.Invoke(palette, new object[] { Message.Create(palette.Handle, message, (IntPtr)20, where) });
+				WaitFor(() => palette.IsDisposed);
+				Assert.False(item.Checked);
 			});
 		}
 
 		[Fact]
 		public void ViewHidesBarsAndAMirroredBoardTakesClicksOnTheCellShown()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
-				{
-					ColorBoard board = WaitForUser(form);
-					Menu.MenuItemCollection view = form.Menu.MenuItems[1].MenuItems;
-					view[0].PerformClick();
-					view[2].PerformClick();
-					view[3].PerformClick();
-					Assert.False(Find(form, "toolBarMain").Visible);
-					Assert.False(Find(form, "statusBarMain").Visible);
-					int x = 0, y = 0, height = board.Size.Height;
-					while(Array.IndexOf(board.Moves(), board.GetBoardAt(x, y)) < 0
-						|| board.GetBoardAt(x, y) == board.GetBoardAt(x, height - 1 - y))
-						if(++x == board.Size.Width) { x = 0; y++; }
-					ClickCell(form, x, height - 1 - y);
-					Assert.Equal(board.GetBoardAt(x, y), WaitForUser(form).GetColor(1));
-				}
-				finally
-				{
-					form.Close();
-				}
+				ColorBoard board = WaitForUser(form);
+				Menu.MenuItemCollection view = form.Menu.MenuItems[1].MenuItems;
+				view[0].PerformClick();
+				view[2].PerformClick();
+				view[3].PerformClick();
+				Assert.False(Find(form, "toolBarMain").Visible);
+				Assert.False(Find(form, "statusBarMain").Visible);
+				int x = 0, y = 0, height = board.Size.Height;
+				while(Array.IndexOf(board.Moves(), board.GetBoardAt(x, y)) < 0
+					|| board.GetBoardAt(x, y) == board.GetBoardAt(x, height - 1 - y))
+					if(++x == board.Size.Width) { x = 0; y++; }
+				ClickCell(form, x, height - 1 - y);
+				Assert.Equal(board.GetBoardAt(x, y), WaitForUser(form).GetColor(1));
 			});
 		}
 
 		[Fact]
 		public void AboutShowsTheProgramVersionAndCopyright()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
-				try
+				string text = null;
+				RunDialog(form.Menu.MenuItems[2].MenuItems[0], delegate(Form about)
 				{
-					string text = null;
-					RunDialog(form.Menu.MenuItems[2].MenuItems[0], delegate(Form about)
-					{
-						foreach(Control control in about.Controls)
-							text += control.Text + "\n";
-						((Button)Find(about, "buttonOK")).PerformClick();
-					});
-					Assert.Equal("Alpha Better Color Expansion\nVersion 1.0.0.0\nCopyright © CalvaVan Soft\n&OK\n", text);
-				}
-				finally
-				{
-					form.Close();
-				}
+					foreach(Control control in about.Controls)
+						text += control.Text + "\n";
+					((Button)Find(about, "buttonOK")).PerformClick();
+				});
+				Assert.Equal("Alpha Better Color Expansion\nVersion 1.0.0.0\nCopyright © CalvaVan Soft\n&OK\n", text);
 			});
 		}
 
 		[Fact]
 		public void TheComputersDepthAndFieldAreStoredOnExitAndReadAtTheNextStart()
 		{
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = Start();
 				WaitForUser(form);
 				SetOptions(form);
-				form.Menu.MenuItems[0].MenuItems[3].PerformClick();
 			});
-			Run(delegate()
+			Run(delegate(MainForm form)
 			{
-				MainForm form = new MainForm();
-				form.Show();
-				try
-				{
-					Assert.Equal(3, ((Minimax)form.game.SecondPlayer).Depth);
-					Assert.Equal(5, ((ColorBoard)form.game.Position).Size.Width);
-				}
-				finally
-				{
-					form.Close();
-				}
-			});
+				Assert.Equal(3, ((Minimax)form.game.SecondPlayer).Depth);
+				Assert.Equal(5, ((ColorBoard)form.game.Position).Size.Width);
+			}, null);
 		}
 	}
 }
