@@ -188,6 +188,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion
 			}
 
 			victory = 0;
+			aborted = false;
 			currentPlayer = amIFirst ? side : Position.NextTo (side);
 			this.startPosition = startPosition = new ColorBoard (board, maxColor, currentPlayer);
 			return true;

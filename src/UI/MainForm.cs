@@ -144,10 +144,21 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			IPlayer player2 = passedPlayer2 as IPlayer;
 			NetworkPlayer netPlayer = (player1 is NetworkPlayer ? player1 : player2) as NetworkPlayer;
 			IPlayer localPlayer = player1 is NetworkPlayer ? player2 : player1;
+			// A network game that is being played is left: its connection is closed and its play
+			// thread stopped before a start is read, and the Remote player registers anew.
+			if(play != null && netClient != null)
+			{
+				stopGame = true;
+				netStream.Close();
+				netClient.Close();
+				netClient = null;
+				if(play.ThreadState == ThreadState.Suspended) play.Resume();
+				play.Join();
+			}
 			if(netClient == null)
 			{
 				// Opening connection with server
-				statusBarPanelStatus.Text = "Connecting to " + server + "...";
+				SetPanelText(statusBarPanelStatus, "Connecting to " + server + "...");
 				try
 				{
 					netClient = new TcpClient(server, DefaultPort);
@@ -156,19 +167,22 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 				catch (SocketException)
 				{
 					MessageBox.Show(this, "Failed to connect to " + server + ".", this.Text);
-					statusBarPanelStatus.Text = "Ready.";
+					SetPanelText(statusBarPanelStatus, "Ready.");
 					return;
 				}
 				// Conneted, now registering
-				statusBarPanelStatus.Text = "Registering...";
+				SetPanelText(statusBarPanelStatus, "Registering...");
 				if(!netPlayer.Register(netClient, netUserName))
 				{
-					statusBarPanelStatus.Text = "Ready.";
+					SetPanelText(statusBarPanelStatus, "Ready.");
 					MessageBox.Show("There was an error while connecting to server.");
+					netStream = null;
+					netClient = null;
+					return;
 				}
-				statusBarPanelStatus.Text = "Waiting for opponent...";
+				SetPanelText(statusBarPanelStatus, "Waiting for opponent...");
 			}
-			else statusBarPanelStatus.Text = "Starting game...";
+			else SetPanelText(statusBarPanelStatus, "Starting game...");
 			// Registered, and we've got our opponent
 			bool serverStart;
 			int playerId;
@@ -177,8 +191,9 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			{
 				netStream = null;
 				netClient = null;
-				statusBarPanelStatus.Text = "Ready.";
+				SetPanelText(statusBarPanelStatus, "Ready.");
 				MessageBox.Show(this, "Protocol mismatch.", this.Text);
+				return;
 			}
 
 			// Update local colors
@@ -186,8 +201,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			{
 				// Toggling twice rebuilds the palette window, so it shows the colour count of the
 				// new position.
-				this.ShowHidePalette();
-				this.ShowHidePalette();
+				BeginInvoke(new MethodInvoker(this.ShowHidePalette));
+				BeginInvoke(new MethodInvoker(this.ShowHidePalette));
 			}
 			// Set our player IPlayer
 			IPlayer[] players = new IPlayer[3];
@@ -196,7 +211,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			players[playerId] = serverStart ? localPlayer : netPlayer;
 			players[Position.NextTo(playerId)] = serverStart ? netPlayer : localPlayer;
 			// Start the game
-			statusBarPanelStatus.Text = "Ready.";
+			SetPanelText(statusBarPanelStatus, "Ready.");
 			game = new CalvaVan.AlphaBetter.Game(initialPosition, players[1], players[2]);
 			// Assign the received board again, so the game's current position is exactly the
 			// server's initial one.
@@ -214,7 +229,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			play.Name = "Play";
 			play.Start();
 			stopGame = false;
-			pictureBoxBoard.Refresh();
+			BeginInvoke(new MethodInvoker(pictureBoxBoard.Refresh));
 		}
 		/// <summary>
 		/// Starts a new game with two players
@@ -367,17 +382,17 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 							if(isComputerMove)
 							{
 								computerMoved = true;
-								statusBarPanelStatus.Text = "Making move, please wait...";
-								pictureBoxBoard.Cursor = Cursors.WaitCursor;
+								SetPanelText(statusBarPanelStatus, "Making move, please wait...");
+								SetBoardCursor(Cursors.WaitCursor);
 							}
 							// Network move condition followup
 							if(isNetworkMove)
 							{
 								NetworkPlayer p = game.Player(game.CurrentPlayer) as NetworkPlayer;
-								statusBarPanelStatus.Text = p.RemoteName == null
+								SetPanelText(statusBarPanelStatus, p.RemoteName == null
 									? "Waiting for opponent's move, please wait..."
-									: ("Waiting for " + p.RemoteName + " to move, please wait...");
-								pictureBoxBoard.Cursor = Cursors.WaitCursor;
+									: ("Waiting for " + p.RemoteName + " to move, please wait..."));
+								SetBoardCursor(Cursors.WaitCursor);
 							}
 							// Move
 							System.DateTime startTime = System.DateTime.Now;
@@ -391,16 +406,16 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 								// seconds. For example, 1234.7 ms becomes 1234, and
 								// 1234*1000/1000000 gives 1.234.
 								float elapsedSeconds = ((int)elapsed.TotalMilliseconds*1000/1000000.0f);
-								statusBarPanelStatus.Text = "Move made in " + elapsedSeconds + " seconds. Ready.";
+								SetPanelText(statusBarPanelStatus, "Move made in " + elapsedSeconds + " seconds. Ready.");
 								totalElapsedTime += elapsedSeconds;
 							}
 							// Update score
 							ColorBoard cboard = game.Position as ColorBoard;
-							statusBarPanelScore.Text = "Score: " + cboard.GetCellCount(1) + (mirrorBoard ? "\\" : "/") +  + cboard.GetCellCount(2);
+							SetPanelText(statusBarPanelScore, "Score: " + cboard.GetCellCount(1) + (mirrorBoard ? "\\" : "/") +  + cboard.GetCellCount(2));
 							// Network move condition followup
 							if(isNetworkMove)
 							{
-								statusBarPanelStatus.Text = "Ready.";
+								SetPanelText(statusBarPanelStatus, "Ready.");
 							}
 							// VICTORY?
 							if(netClient != null && game.Player(game.CurrentPlayer) is NetworkPlayer)
@@ -413,8 +428,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 							{
 								victory = game.Position.Victory();
 							}
-							pictureBoxBoard.Cursor = Cursors.Arrow;
-							pictureBoxBoard.Refresh();
+							SetBoardCursor(Cursors.Arrow);
+							BeginInvoke(new MethodInvoker(pictureBoxBoard.Refresh));
 						}
 						catch(InvalidMoveException exc)
 						{
@@ -437,17 +452,17 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 					// End of game status bar notes
 					if(!stopGame)
 					{
-						pictureBoxBoard.Cursor = Cursors.Arrow;
+						SetBoardCursor(Cursors.Arrow);
 						if(opponentAborted)
 						{
-							statusBarPanelStatus.Text = "Ready.";
+							SetPanelText(statusBarPanelStatus, "Ready.");
 							MessageBox.Show(this, "Server aborted the game.", this.Text);
 						}
 						else
 						{
-							statusBarPanelStatus.Text = computerMoved ?
+							SetPanelText(statusBarPanelStatus, computerMoved ?
 								"Total thinking time: " + ((int)(totalElapsedTime*1000)/1000.0f) + " seconds."
-								: "Ready.";
+								: "Ready.");
 							// Update score, if on network
 							if(netClient != null)
 							{
@@ -458,8 +473,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 								// Score stays null until the server has sent one, and in that case
 								// the local count stays on screen.
 								if(netPlayer.Score != null)
-									statusBarPanelScore.Text = "Score: " + netPlayer.Score[0]
-										+ (mirrorBoard ? "\\" : "/") +  + netPlayer.Score[1];
+									SetPanelText(statusBarPanelScore, "Score: " + netPlayer.Score[0]
+										+ (mirrorBoard ? "\\" : "/") +  + netPlayer.Score[1]);
 							}
 							// Victory message, naming the side when both players share a name
 							if(!continiousPlay)
@@ -478,12 +493,12 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 						opponentAborted = false;
 						computerMoved = false;
 						totalElapsedTime = 0;
-						// Clear play before the restart thread starts. NewGame joins any non-null
-						// play thread, and this thread cannot join itself.
+						// Clear play before the restart. NewGame joins any non-null play thread,
+						// and this thread cannot join itself.
 						play = null;
-						// The restart runs on a fresh thread because NewGame blocks on Join until
-						// this Play thread has returned.
-						new Thread(new ThreadStart(NewGame)).Start();
+						// The restart runs on the window's thread, which makes the new game's
+						// controls.
+						BeginInvoke(new MethodInvoker(NewGame));
 						return;
 					}
 				}
@@ -495,7 +510,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 				playDeathException = exc;
 				play = null;
 				game = null;
-				pictureBoxBoard.Refresh();
+				BeginInvoke(new MethodInvoker(pictureBoxBoard.Refresh));
 			}
 		}
 		#endregion
@@ -609,6 +624,23 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			y = (int)((mouseY-clip.Top)/clip.Height);
 			// Undo the mirroring so that the returned y is a board row, not a screen row.
 			if(mirrorBoard) y = cboard.Size.Height-1-y;
+		}
+		/// <summary>
+		/// Shows a text in a status bar panel; the window's thread makes the change
+		/// </summary>
+		/// <param name="panel">Status bar panel</param>
+		/// <param name="text">Text to show</param>
+		private void SetPanelText(StatusBarPanel panel, string text)
+		{
+			BeginInvoke(new MethodInvoker(delegate { panel.Text = text; }));
+		}
+		/// <summary>
+		/// Sets the board's cursor; the window's thread makes the change
+		/// </summary>
+		/// <param name="cursor">Cursor to show</param>
+		private void SetBoardCursor(Cursor cursor)
+		{
+			BeginInvoke(new MethodInvoker(delegate { pictureBoxBoard.Cursor = cursor; }));
 		}
 		#endregion
 

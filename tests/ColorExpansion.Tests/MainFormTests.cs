@@ -179,6 +179,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 				ColorBoard next = WaitForUser(form);
 				Assert.Equal(board.GetBoardAt(x, y), next.GetColor(1));
 				Assert.NotEqual(board.GetColor(2), next.GetColor(2));
+				// The play thread hands the status to the window's thread.
+				Application.DoEvents();
 				StatusBar status = (StatusBar)Find(form, "statusBarMain");
 				Assert.StartsWith("Move made in ", status.Panels[0].Text);
 				Assert.Equal("Score: " + next.GetCellCount(1) + "/" + next.GetCellCount(2), status.Panels[1].Text);

@@ -28,6 +28,47 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 			return BitConverter.ToInt32(buffer, 0);
 		}
 
+		/// <summary>
+		/// Takes the next client's registration, as a server of version 2, and gives its name
+		/// </summary>
+		private static NetworkStream Accept(TcpListener listener, out string name)
+		{
+			NetworkStream stream = listener.AcceptTcpClient().GetStream();
+			StringBuilder text = new StringBuilder();
+			for(int b = stream.ReadByte(); b > 0; b = stream.ReadByte())
+				text.Append((char)b);
+			name = text.ToString();
+			stream.WriteByte(2);
+			stream.ReadByte();
+			return stream;
+		}
+
+		/// <summary>
+		/// Still waiting, then side 0 (the left player) that does not move first, on a 3 wide,
+		/// 2 high board of 4 colours, the bottom row first
+		/// </summary>
+		private static void SendStart(NetworkStream stream)
+		{
+			Send(stream, 4, 1, 4, 0, 4, 4, 0, 4, 0, 4, 6, 4, 2, 4, 3, 4, 4, 4, 2, 24,
+				0, 2, 3,
+				2, 3, 1);
+		}
+
+		/// <summary>
+		/// Registers the player as Bob and starts the game that SendStart sends
+		/// </summary>
+		private static ColorBoard Connect(NetworkPlayer player, TcpListener listener)
+		{
+			Assert.True(player.Register(new TcpClient("localhost", ((IPEndPoint)listener.LocalEndpoint).Port), "Bob"));
+			bool amIFirst;
+			int currentPlayer;
+			ColorBoard start;
+			Assert.True(player.StartGame(14, out amIFirst, out currentPlayer, out start));
+			Assert.False(amIFirst);
+			Assert.Equal(2, currentPlayer);
+			return start;
+		}
+
 		[Fact]
 		public void RegistersStartsAGameRelaysMovesAndReadsTheScore()
 		{
@@ -37,18 +78,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 			int[] received = new int[3];
 			Thread server = new Thread(delegate()
 			{
-				NetworkStream stream = listener.AcceptTcpClient().GetStream();
-				StringBuilder text = new StringBuilder();
-				for(int b = stream.ReadByte(); b > 0; b = stream.ReadByte())
-					text.Append((char)b);
-				name = text.ToString();
-				stream.WriteByte(2);
-				stream.ReadByte();
-				// Still waiting, then side 0 (the left player) that does not move first, on a
-				// 3 wide, 2 high board of 4 colours, the bottom row first.
-				Send(stream, 4, 1, 4, 0, 4, 4, 0, 4, 0, 4, 6, 4, 2, 4, 3, 4, 4, 4, 2, 24,
-					0, 2, 3,
-					2, 3, 1);
+				NetworkStream stream = Accept(listener, out name);
+				SendStart(stream);
 				received[0] = Receive(stream);
 				Send(stream, 4, 7, 4, 2, 4);
 				stream.Write(Encoding.ASCII.GetBytes("Bob\0"), 0, 4);
@@ -62,13 +93,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 			server.Start();
 
 			NetworkPlayer player = new NetworkPlayer();
-			Assert.True(player.Register(new TcpClient("localhost", ((IPEndPoint)listener.LocalEndpoint).Port), "Bob"));
-			bool amIFirst;
-			int currentPlayer;
-			ColorBoard start;
-			Assert.True(player.StartGame(14, out amIFirst, out currentPlayer, out start));
-			Assert.False(amIFirst);
-			Assert.Equal(2, currentPlayer);
+			ColorBoard start = Connect(player, listener);
 			Assert.Equal(0, start.GetColor(1));
 			Assert.Equal(1, start.GetColor(2));
 			Assert.Equal(3, start.GetBoardAt(1, 0));
@@ -87,6 +112,31 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 			Assert.Equal(new int[] { 3, 2, 2 }, received);
 			Assert.Equal(1, player.ServerVictory);
 			Assert.Equal(new int[] { 4, 2 }, player.Score);
+			Assert.False(player.Aborted);
+		}
+
+		[Fact]
+		public void AGameAfterAnAbortStartsUnaborted()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			Thread server = new Thread(delegate()
+			{
+				string name;
+				// The first game ends with the connection; the player registers again.
+				NetworkStream stream = Accept(listener, out name);
+				SendStart(stream);
+				stream.Close();
+				SendStart(Accept(listener, out name));
+			});
+			server.Start();
+
+			NetworkPlayer player = new NetworkPlayer();
+			Assert.Null(player.Think(Connect(player, listener)));
+			Assert.True(player.Aborted);
+			Connect(player, listener);
+			server.Join();
+			listener.Stop();
 			Assert.False(player.Aborted);
 		}
 	}
