@@ -510,7 +510,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 				playDeathException = exc;
 				play = null;
 				game = null;
-				BeginInvoke(new MethodInvoker(pictureBoxBoard.Refresh));
+				// A window that is already closed has no one left to show it to.
+				if(IsHandleCreated) BeginInvoke(new MethodInvoker(pictureBoxBoard.Refresh));
 			}
 		}
 		#endregion
