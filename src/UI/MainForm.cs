@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Threading;
+using System.IO;
 using System.Net.Sockets;
 using System.Net;
 using CalvaVan.AlphaBetter;
@@ -155,44 +156,57 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 				if(play.ThreadState == ThreadState.Suspended) play.Resume();
 				play.Join();
 			}
-			if(netClient == null)
-			{
-				// Opening connection with server
-				SetPanelText(statusBarPanelStatus, "Connecting to " + server + "...");
-				try
-				{
-					netClient = new TcpClient(server, DefaultPort);
-					netStream = netClient.GetStream();
-				}
-				catch (SocketException)
-				{
-					MessageBox.Show(this, "Failed to connect to " + server + ".", this.Text);
-					SetPanelText(statusBarPanelStatus, "Ready.");
-					return;
-				}
-				// Conneted, now registering
-				SetPanelText(statusBarPanelStatus, "Registering...");
-				if(!netPlayer.Register(netClient, netUserName))
-				{
-					SetPanelText(statusBarPanelStatus, "Ready.");
-					MessageBox.Show("There was an error while connecting to server.");
-					netStream = null;
-					netClient = null;
-					return;
-				}
-				SetPanelText(statusBarPanelStatus, "Waiting for opponent...");
-			}
-			else SetPanelText(statusBarPanelStatus, "Starting game...");
-			// Registered, and we've got our opponent
 			bool serverStart;
 			int playerId;
 			ColorBoard initialPosition;
-			if(!netPlayer.StartGame(colors.Length, out serverStart, out playerId, out initialPosition))
+			try
 			{
-				netStream = null;
-				netClient = null;
-				SetPanelText(statusBarPanelStatus, "Ready.");
-				MessageBox.Show(this, "Protocol mismatch.", this.Text);
+				if(netClient == null)
+				{
+					// Opening connection with server
+					SetPanelText(statusBarPanelStatus, "Connecting to " + server + "...");
+					try
+					{
+						netClient = new TcpClient(server, DefaultPort);
+						netStream = netClient.GetStream();
+					}
+					catch (SocketException)
+					{
+						MessageBox.Show(this, "Failed to connect to " + server + ".", this.Text);
+						SetPanelText(statusBarPanelStatus, "Ready.");
+						return;
+					}
+					// Conneted, now registering
+					SetPanelText(statusBarPanelStatus, "Registering...");
+					if(!netPlayer.Register(netClient, netUserName))
+					{
+						SetPanelText(statusBarPanelStatus, "Ready.");
+						MessageBox.Show("There was an error while connecting to server.");
+						netStream = null;
+						netClient = null;
+						return;
+					}
+					SetPanelText(statusBarPanelStatus, "Waiting for opponent...");
+				}
+				else SetPanelText(statusBarPanelStatus, "Starting game...");
+				// Registered, and we've got our opponent
+				if(!netPlayer.StartGame(colors.Length, out serverStart, out playerId, out initialPosition))
+				{
+					netStream = null;
+					netClient = null;
+					SetPanelText(statusBarPanelStatus, "Ready.");
+					MessageBox.Show(this, "Protocol mismatch.", this.Text);
+					return;
+				}
+			}
+			// A newer game that closed this connection while it was read owns the connection and the
+			// status bar now, so this start ends quietly.
+			catch(IOException)
+			{
+				return;
+			}
+			catch(ObjectDisposedException)
+			{
 				return;
 			}
 
@@ -602,9 +616,10 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			{
 				lastPlayersColor = color;
 				// This resumes the play thread that is parked in UserMove, which then picks up
-				// lastPlayersColor.
-				while(play.ThreadState == ThreadState.Suspended)
-					play.Resume();
+				// lastPlayersColor. The thread is read once: Play clears the field when the move ends the game.
+				Thread thread = play;
+				while(thread != null && thread.ThreadState == ThreadState.Suspended)
+					thread.Resume();
 			}
 		}
 		/// <summary>

@@ -42,6 +42,14 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Stubs
 					match.clients[side] = listener.AcceptTcpClient();
 					match.names[side] = Register(match.clients[side].GetStream());
 					Console.WriteLine(match.names[side] + " registered.");
+					// A waiting player whose connection has closed is not paired: the newcomer waits in its place.
+					if(side == 1 && match.clients[0].Client.Poll(0, SelectMode.SelectRead) && match.clients[0].Available == 0)
+					{
+						match.clients[0].Close();
+						match.clients[0] = match.clients[1];
+						match.names[0] = match.names[1];
+						side = 0;
+					}
 				}
 				new Thread(new ThreadStart(match.Play)).Start();
 			}
