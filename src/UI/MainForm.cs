@@ -519,6 +519,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			}
 			catch(Exception exc)
 			{
+				// A game that is being stopped, its connection closed under it, ends quietly.
+				if(stopGame) return;
 				// The error is handed to the UI thread. Redraw shows it and then closes the
 				// application.
 				playDeathException = exc;
@@ -579,6 +581,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 					// Only cells inside the region being repainted are filled.
 					if(clip.IntersectsWith(g.ClipBounds))
 						g.FillRectangle(colorBrush, clip);
+					colorBrush.Dispose();
 				}
 		}
 
@@ -633,7 +636,9 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 		private void MouseToField(int mouseX, int mouseY, out int x, out int y)
 		{
 			ColorBoard cboard = game.Position as ColorBoard;
-			RectangleF clip = pictureBoxBoard.CreateGraphics().VisibleClipBounds;
+			Graphics g = pictureBoxBoard.CreateGraphics();
+			RectangleF clip = g.VisibleClipBounds;
+			g.Dispose();
 			clip.Height /= cboard.Size.Height;
 			clip.Width /= cboard.Size.Width;
 			x = (int)((mouseX-clip.Left)/clip.Width);

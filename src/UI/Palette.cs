@@ -66,7 +66,9 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 
 		private int MouseToField (int mouseY)
 		{
-			RectangleF boardArea = CreateGraphics ().VisibleClipBounds;
+			Graphics g = CreateGraphics ();
+			RectangleF boardArea = g.VisibleClipBounds;
+			g.Dispose ();
 			boardArea.Height /= colors.Length;
 			return (int) ((mouseY - boardArea.Top) / boardArea.Height);
 		}
@@ -93,6 +95,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			{
 				brush = new SolidBrush (colors[i]);
 				e.Graphics.FillRectangle (brush, boardArea.Left, i * boardArea.Height + boardArea.Top, boardArea.Width, boardArea.Height);
+				brush.Dispose ();
 			}
 		}
 

@@ -152,8 +152,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			textBoxPlayerName2.Visible = labelAt2.Visible = textBoxServer2.Visible = radioButtonServer2.Checked;
 			// Both sides share one name box value and one server box value, so each assignment
 			// fills both boxes.
-			userName = textBoxPlayerName1.Text = textBoxPlayerName2.Text = userName;
-			server = textBoxServer1.Text = textBoxServer2.Text = server;
+			this.userName = textBoxPlayerName1.Text = textBoxPlayerName2.Text = userName;
+			this.server = textBoxServer1.Text = textBoxServer2.Text = server;
 			// Maximum must be set before Value, because NumericUpDown throws when Value falls
 			// outside Minimum..Maximum. This means generator.Colors must lie between 3 and
 			// maxColors.

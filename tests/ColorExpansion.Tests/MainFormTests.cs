@@ -226,12 +226,17 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.Tests
 			{
 				WaitForUser(form);
 				Game old = form.game;
+				Settings canceled = null;
 				RunDialog(form.Menu.MenuItems[0].MenuItems[1], delegate(Form settings)
 				{
+					canceled = (Settings)settings;
 					((RadioButton)Find(settings, "radioButtonComputer1")).Checked = true;
 					((Button)Find(settings, "buttonCancel")).PerformClick();
 				});
 				Assert.Same(old, form.game);
+				// The dialog gives back the name and server it was opened with.
+				Assert.Equal("Alpha Better", canceled.PlayerName);
+				Assert.Equal(System.Net.Dns.GetHostName(), canceled.Server);
 				SetOptions(form);
 				Assert.Equal(3, ((Minimax)form.game.SecondPlayer).Depth);
 				Assert.Equal(5, WaitForUser(form).Size.Width);
