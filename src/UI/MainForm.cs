@@ -141,8 +141,8 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 		/// </summary>
 		private void NewNetworkGame()
 		{
-			IPlayer player1 = passedPlayer1 as IPlayer;
-			IPlayer player2 = passedPlayer2 as IPlayer;
+			IPlayer player1 = passedPlayer1;
+			IPlayer player2 = passedPlayer2;
 			NetworkPlayer netPlayer = (player1 is NetworkPlayer ? player1 : player2) as NetworkPlayer;
 			IPlayer localPlayer = player1 is NetworkPlayer ? player2 : player1;
 			// A network game that is being played is left: its connection is closed and its play
@@ -414,8 +414,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 							// Computer move condition followup
 							if(isComputerMove)
 							{
-								DateTime endTime = System.DateTime.Now;
-								TimeSpan elapsed = endTime.Subtract(startTime);
+								TimeSpan elapsed = System.DateTime.Now.Subtract(startTime);
 								// This truncates to whole milliseconds and then converts to
 								// seconds. For example, 1234.7 ms becomes 1234, and
 								// 1234*1000/1000000 gives 1.234.
@@ -425,7 +424,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 							}
 							// Update score
 							ColorBoard cboard = game.Position as ColorBoard;
-							SetPanelText(statusBarPanelScore, "Score: " + cboard.GetCellCount(1) + (mirrorBoard ? "\\" : "/") +  + cboard.GetCellCount(2));
+							SetPanelText(statusBarPanelScore, "Score: " + cboard.GetCellCount(1) + (mirrorBoard ? "\\" : "/") + cboard.GetCellCount(2));
 							// Network move condition followup
 							if(isNetworkMove)
 							{
@@ -488,7 +487,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 								// the local count stays on screen.
 								if(netPlayer.Score != null)
 									SetPanelText(statusBarPanelScore, "Score: " + netPlayer.Score[0]
-										+ (mirrorBoard ? "\\" : "/") +  + netPlayer.Score[1]);
+										+ (mirrorBoard ? "\\" : "/") + netPlayer.Score[1]);
 							}
 							// Victory message, naming the side when both players share a name
 							if(!continiousPlay)
