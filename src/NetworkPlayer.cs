@@ -286,7 +286,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion
 				{
 					return null;
 				}
-				if (buffer[j] == (byte) 0)
+				if (buffer[j] == 0)
 				{
 					return new string (Encoding.ASCII.GetChars (buffer, 0, j));
 				}
@@ -326,7 +326,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion
 				else if (messageType == 7)
 				{
 					ReceiveInt ();
-					int length = ReceiveInt ();
+					ReceiveInt ();
 					string[] players = new string[2];
 					byte[] buffer = new byte[1005];
 					for (int i = 0; i < 2; i ++)
@@ -342,7 +342,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion
 						}
 					}
 					ReceiveInt ();
-					length = ReceiveInt ();
+					int length = ReceiveInt ();
 					for (int i = 0; i < length; i ++)
 					{
 						ReceiveInt ();
@@ -388,33 +388,33 @@ namespace CalvaVan.AlphaBetter.ColorExpansion
 				ColorBoard cb = pos as ColorBoard;
 				SendMove (cb.GetColor (Position.NextTo (cb.CurrentPlayer)));
 			}
-			int origMoveType;
-			Position root;
+			int color;
+			Position next;
 			try
 			{
-				int moveType = ReceiveMove (out origMoveType);
+				int moveType = ReceiveMove (out color);
 				switch (moveType)
 				{
 					case 4:
-						root = pos.MakeMove (origMoveType);
+						next = pos.MakeMove (color);
 						break;
 					default:
-						root = null;
+						next = null;
 						break;
 				}
 			}
 			catch (SocketException)
 			{
 				aborted = true;
-				root = null;
+				next = null;
 			}
 			catch (IOException)
 			{
 				aborted = true;
-				root = null;
+				next = null;
 			}
 
-			return root;
+			return next;
 		}
 
 
