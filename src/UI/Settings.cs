@@ -539,8 +539,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			userName = textBoxPlayerName1.Text;
 			server = textBoxServer1.Text;
 			Size size = new Size((int)numericUpDownWidth.Value, (int)numericUpDownHeight.Value);
-			// Colors is at most 9, so the byte cast cannot overflow.
-			generator = new ColorBoard(size, (byte)numericUpDownColors.Value, 1);
+			generator = new ColorBoard(size, (int)numericUpDownColors.Value, 1);
 			continiousPlay = checkBoxContiniousPlay.Checked;
 			DialogResult = DialogResult.OK;
 			Close();
