@@ -50,7 +50,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 		private System.Windows.Forms.ToolBarButton toolBarButtonSettings;
 		private System.Windows.Forms.ToolBarButton toolBarButtonAbout;
 		private System.Windows.Forms.ToolBarButton toolBarButtonSeparator;
-		private System.Windows.Forms.ImageList imageListOne;
+		private System.Windows.Forms.ImageList imageListToolbar;
 		private System.Windows.Forms.MenuItem menuItemViewToolbar;
 		private System.Windows.Forms.PictureBox pictureBoxBoard;
 
@@ -866,7 +866,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			this.toolBarButtonSettings = new System.Windows.Forms.ToolBarButton();
 			this.toolBarButtonSeparator = new System.Windows.Forms.ToolBarButton();
 			this.toolBarButtonAbout = new System.Windows.Forms.ToolBarButton();
-			this.imageListOne = new System.Windows.Forms.ImageList(this.components);
+			this.imageListToolbar = new System.Windows.Forms.ImageList(this.components);
 			this.pictureBoxBoard = new System.Windows.Forms.PictureBox();
 			((System.ComponentModel.ISupportInitialize)(this.statusBarPanelStatus)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.statusBarPanelScore)).BeginInit();
@@ -994,7 +994,7 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 																						   this.toolBarButtonAbout});
 			this.toolBarMain.Divider = false;
 			this.toolBarMain.DropDownArrows = true;
-			this.toolBarMain.ImageList = this.imageListOne;
+			this.toolBarMain.ImageList = this.imageListToolbar;
 			this.toolBarMain.Name = "toolBarMain";
 			this.toolBarMain.ShowToolTips = true;
 			this.toolBarMain.Size = new System.Drawing.Size(480, 23);
@@ -1021,12 +1021,12 @@ namespace CalvaVan.AlphaBetter.ColorExpansion.UI
 			this.toolBarButtonAbout.ImageIndex = 1;
 			this.toolBarButtonAbout.ToolTipText = "Display program information, version and copyright";
 			// 
-			// imageListOne
+			// imageListToolbar
 			// 
-			this.imageListOne.ColorDepth = System.Windows.Forms.ColorDepth.Depth8Bit;
-			this.imageListOne.ImageSize = new System.Drawing.Size(16, 16);
-			this.imageListOne.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListOne.ImageStream")));
-			this.imageListOne.TransparentColor = System.Drawing.Color.Transparent;
+			this.imageListToolbar.ColorDepth = System.Windows.Forms.ColorDepth.Depth8Bit;
+			this.imageListToolbar.ImageSize = new System.Drawing.Size(16, 16);
+			this.imageListToolbar.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListToolbar.ImageStream")));
+			this.imageListToolbar.TransparentColor = System.Drawing.Color.Transparent;
 			// 
 			// pictureBoxBoard
 			// 
